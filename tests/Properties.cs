@@ -1,0 +1,2 @@
+// The tests share the process's environment, registry and locale.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
