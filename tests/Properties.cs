@@ -1,2 +1,0 @@
-// The tests share the process's environment, registry and locale.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
