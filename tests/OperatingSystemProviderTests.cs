@@ -119,7 +119,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
             Assert.Equal("2009", snapshot.OSRelease);
 
             this.os["Version"] = "";
-            Assert.Equal(OSVersionInfo.GetOSverVsion(), this.CollectOnce().Version);
+            Assert.Equal(OSVersionInfo.GetOSVersion(), this.CollectOnce().Version);
         }
 
         [Fact]
@@ -135,9 +135,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
         }
 
         [Fact]
-        public void GetOSverVsionGivesTheKernelRelease()
+        public void GetOSVersionGivesTheKernelRelease()
         {
-            Assert.Equal(Regex.Match(File.ReadAllText("/proc/sys/kernel/osrelease"), @"^\d+\.\d+\.\d+").Value, OSVersionInfo.GetOSverVsion());
+            Assert.Equal(Regex.Match(File.ReadAllText("/proc/sys/kernel/osrelease"), @"^\d+\.\d+\.\d+").Value, OSVersionInfo.GetOSVersion());
         }
     }
 }

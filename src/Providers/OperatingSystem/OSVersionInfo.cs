@@ -30,7 +30,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
         /// Environment.OSVersion. Returns null when the library, the export or the delegate is
         /// unavailable.
         /// </summary>
-        public static string GetOSverVsion()
+        public static string GetOSVersion()
         {
             IntPtr intPtr = LoadLibrary("ntdll");
 

@@ -182,7 +182,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
                 {
                     if (String.IsNullOrWhiteSpace(osVersion))
                     {
-                        osVersion = OSVersionInfo.GetOSverVsion();
+                        osVersion = OSVersionInfo.GetOSVersion();
                     }
                 }
                 catch (Exception e)
