@@ -10,7 +10,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
 
         [DllImport("kernel32", SetLastError = true)]
         public static extern IntPtr GetProcAddress(
-            IntPtr hwnd,
+            IntPtr hModule,
             string procedureName);
 
         [DllImport("kernel32.dll")]
@@ -32,16 +32,16 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
         /// </summary>
         public static string GetOSVersion()
         {
-            IntPtr intPtr = LoadLibrary("ntdll");
+            IntPtr ntdllHandle = LoadLibrary("ntdll");
 
-            if (intPtr != IntPtr.Zero)
+            if (ntdllHandle != IntPtr.Zero)
             {
-                IntPtr delegateByAddress = GetProcAddress(intPtr, "RtlGetVersion");
+                IntPtr rtlGetVersionAddress = GetProcAddress(ntdllHandle, "RtlGetVersion");
 
-                if (delegateByAddress != IntPtr.Zero)
+                if (rtlGetVersionAddress != IntPtr.Zero)
                 {
                     RtlGetVersion_FuncDelegate RtlGetVersion = (RtlGetVersion_FuncDelegate) Marshal.GetDelegateForFunctionPointer(
-                        delegateByAddress,
+                        rtlGetVersionAddress,
                         typeof(RtlGetVersion_FuncDelegate));
 
                     if (RtlGetVersion != null)
@@ -63,13 +63,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
                         versionBuilder.Append(".");
                         versionBuilder.Append(osVersionInfo.dwBuildNumber);
                         // The ntdll handle is released before returning the version.
-                        FreeLibrary(intPtr);
+                        FreeLibrary(ntdllHandle);
                         return versionBuilder.ToString();
                     }
                 }
             }
 
-            FreeLibrary(intPtr);
+            FreeLibrary(ntdllHandle);
 
             return null;
         }
