@@ -17,7 +17,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
     public class OperatingSystemProvider: Provider
     {
         private static readonly ILog LOG = global::IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper.LogManager.GetLogger(typeof(OperatingSystemProvider));
-        private static string RegistryKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
+        private static string CurrentVersionKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
 
 
         /// <summary>
@@ -73,12 +73,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
             var key = @"DisplayVersion";
 
 
-            var releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.RegistryKey, key);
+            var releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.CurrentVersionKey, key);
 
             if (string.IsNullOrWhiteSpace(releaseId))
             {
                 key = @"ReleaseId";
-                releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.RegistryKey, key);
+                releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.CurrentVersionKey, key);
             }
 
             this.LogWindowsEventInformation("OS release information is fetched from " + key + ": " + releaseId, WindowsEventCodes.OsReleaseToReadFromRegistry);
@@ -91,15 +91,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
         /// </summary>
         protected virtual int? GetOperatingSystemSKU(ProviderDataQuery wmiResult)
         {
-            var tempProperty = "OperatingSystemSKU";
+            var propertyName = "OperatingSystemSKU";
             try
             {
-                return (int?) wmiResult.ReadInt(tempProperty);
+                return (int?) wmiResult.ReadInt(propertyName);
             }
             catch (Exception ex)
             {
-                LOG.Error("Error while Getting data from property '" + tempProperty + "'.\nEx : " + ex);
-                this.LogWindowsEventError("Error while Getting data from property '" + tempProperty + "'.\nEx : " + ex, WindowsEventCodes.OsWmiError);
+                LOG.Error("Error while Getting data from property '" + propertyName + "'.\nEx : " + ex);
+                this.LogWindowsEventError("Error while Getting data from property '" + propertyName + "'.\nEx : " + ex, WindowsEventCodes.OsWmiError);
                 return default(int?);
             }
         }
@@ -109,15 +109,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
         /// </summary>
         protected virtual string GetWindowsID(ProviderDataQuery wmiResult)
         {
-            var tempProperty = "SerialNumber";
+            var propertyName = "SerialNumber";
             try
             {
-                return wmiResult.ReadString(tempProperty);
+                return wmiResult.ReadString(propertyName);
             }
             catch (Exception ex)
             {
-                LOG.Error("Error while Getting data from property '" + tempProperty + "'.\nEx : " + ex);
-                this.LogWindowsEventError("Error while Getting data from property '" + tempProperty + "'.\nEx : " + ex, WindowsEventCodes.OsWmiError);
+                LOG.Error("Error while Getting data from property '" + propertyName + "'.\nEx : " + ex);
+                this.LogWindowsEventError("Error while Getting data from property '" + propertyName + "'.\nEx : " + ex, WindowsEventCodes.OsWmiError);
                 return null;
             }
         }
