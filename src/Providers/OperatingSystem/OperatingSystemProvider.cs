@@ -16,7 +16,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
     /// </summary>
     public class OperatingSystemProvider: Provider
     {
-        private static readonly ILog LOG = global::IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper.LogManager.GetLogger(typeof(OperatingSystemProvider));
+        private static readonly ILog LOG = LogManager.GetLogger(typeof(OperatingSystemProvider));
         private static string CurrentVersionKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
 
 
@@ -28,9 +28,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
         {
             try
             {
-                var osVersion = OSHelper.GetOSVersion();
-
-                return osVersion;
+                return OSHelper.GetOSVersion();
             }
             catch (Exception ex)
             {
@@ -73,12 +71,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
             var key = @"DisplayVersion";
 
 
-            var releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.CurrentVersionKey, key);
+            var releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, CurrentVersionKey, key);
 
             if (string.IsNullOrWhiteSpace(releaseId))
             {
                 key = @"ReleaseId";
-                releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, OperatingSystemProvider.CurrentVersionKey, key);
+                releaseId = RegistryUtils.ReadValue<string>(RegistryHive.LocalMachine, CurrentVersionKey, key);
             }
 
             this.LogWindowsEventInformation("OS release information is fetched from " + key + ": " + releaseId, WindowsEventCodes.OsReleaseToReadFromRegistry);
@@ -94,7 +92,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
             var propertyName = "OperatingSystemSKU";
             try
             {
-                return (int?) wmiResult.ReadInt(propertyName);
+                return wmiResult.ReadInt(propertyName);
             }
             catch (Exception ex)
             {
@@ -208,7 +206,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.OperatingSystem
                 OSType = this.GetOSType(),
                 OperatingSystemSKU = this.GetOperatingSystemSKU(wmiResult),
                 OSRelease = this.GetOSReleaseId(),
-                DateTime = System.DateTime.Now
+                DateTime = DateTime.Now
             };
             // Recorded only when it differs from the snapshot kept in the state file.
             this.CollectIfNew(current, providerStateFile, dataClassCollector);
